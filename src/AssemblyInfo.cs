@@ -1,0 +1,5 @@
+namespace DeepL.Utilities.Logging;
+
+internal class AssemblyInfo
+{
+}

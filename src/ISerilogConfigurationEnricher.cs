@@ -1,0 +1,13 @@
+using Serilog;
+
+
+namespace DeepL.Utilities.Logging;
+
+
+/// <summary>
+/// Hook that lets additional sinks be added to the configuration.
+/// </summary>
+public interface ISerilogConfigurationEnricher
+{
+    LoggerConfiguration Enrich( ILogger logger, LoggerConfiguration config );
+}
