@@ -9,5 +9,5 @@ namespace DeepL.Utilities.Logging;
 /// </summary>
 public interface ISerilogConfigurationEnricher
 {
-    LoggerConfiguration Enrich( ILogger logger, LoggerConfiguration config );
+    Serilog.LoggerConfiguration Enrich( ILogger logger, Serilog.LoggerConfiguration config );
 }
