@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Specialized;
 using Autofac;
 using DeepL.Utilities;
 using DeepL.Utilities.DI;
@@ -123,6 +124,23 @@ public sealed class LoggingTests : ILogFileProvider, IDateTimeSource, IProgramAr
         logger.Fatal( "message" );
         logger.LogStartAndEnd( Severity.Info ).Dispose();
         logger.CloseAndFlush();
+    }
+
+    [Fact]
+    public void LoggedTimestampsAppearInOrderWithTheStampsOfTheClock()
+    {
+        var container = this.Build();
+        var tracker = container.Resolve<ILogTimestampsTracker>();
+        var changes = 0;
+        ( (INotifyCollectionChanged)tracker.LoggedTimestamps ).CollectionChanged += ( _, _ ) => changes++;
+
+        var start = this.Now;
+        container.Resolve<ILogTimestamps>().LogTimestamp( "first" );
+        this.Now += TimeSpan.FromSeconds( 5 );
+        container.Resolve<ILogTimestamps>().LogTimestamp( "second" );
+
+        Assert.Equal( [ ( "first", start ), ( "second", start.AddSeconds( 5 ) ) ], tracker.LoggedTimestamps.Select( t => ( t.Label, t.Stamp ) ) );
+        Assert.Equal( 2, changes );
     }
 
     [Theory]
