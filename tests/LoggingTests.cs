@@ -73,7 +73,7 @@ public sealed class LoggingTests : ILogFileProvider, IDateTimeSource, IProgramAr
             this.Now += TimeSpan.FromSeconds( 90 );
         }
 
-        WaitUntil( () => this.ReadLogs().Contains( "End" ) );
+        WaitUntil( () => this.ReadLogs().Contains( "(duration:" ) );
         var content = this.ReadLogs();
         Assert.Contains( "[INF] Start LogStartAndEndWritesTheDurationOfTheClock", content );
         Assert.Contains( "[INF] End LogStartAndEndWritesTheDurationOfTheClock (duration: 00:01:30)", content );
