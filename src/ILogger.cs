@@ -53,6 +53,7 @@ internal sealed class Logger : ILogger, IContainerInstance
     private ConcurrentQueue<Serilog.Events.LogEvent>? logsCache = new();
     private Serilog.ILogger logger;
     private bool isDisposed;
+    private readonly object disposeLock = new();
 
 
     public Logger( ILogFileProvider logFileProvider, IDateTimeSource dateTimeSource, IProgramArguments programArguments, Lazy<IEnumerable<ISerilogConfigurationEnricher>> configEnrichers )
@@ -83,24 +84,28 @@ internal sealed class Logger : ILogger, IContainerInstance
                 outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}" ) );
 
             // Skips building the file logger if Dispose already ran, so no new logger is created
-            // after disposal.
-            if( !this.isDisposed )
+            // after disposal; Dispose takes the same lock, so one that comes while the file logger
+            // is built waits for it and disposes it.
+            lock( this.disposeLock )
             {
-                // Enrich after the file destination has been added.
-                foreach( var enricher in configEnrichers.Value.ToList() )
+                if( !this.isDisposed )
                 {
-                    // Enrichers run after the file sink has been added and receive this logger;
-                    // each one returns the configuration that the next one extends.
-                    config = enricher.Enrich( this, config );
+                    // Enrich after the file destination has been added.
+                    foreach( var enricher in configEnrichers.Value.ToList() )
+                    {
+                        // Enrichers run after the file sink has been added and receive this logger;
+                        // each one returns the configuration that the next one extends.
+                        config = enricher.Enrich( this, config );
+                    }
+
+                    // The file logger must be in place before draining; otherwise replayed events
+                    // would be queued again instead of written out.
+                    logger = config.CreateLogger();
+
+                    // Events logged after the swap go straight to the new logger, so anything still in
+                    // the queue can appear after them.
+                    this.DrainInitialLogs();
                 }
-
-                // The file logger must be in place before draining; otherwise replayed events
-                // would be queued again instead of written out.
-                logger = config.CreateLogger();
-
-                // Events logged after the swap go straight to the new logger, so anything still in
-                // the queue can appear after them.
-                this.DrainInitialLogs();
             }
         } );
     }
@@ -110,8 +115,11 @@ internal sealed class Logger : ILogger, IContainerInstance
     /// </summary>
     public void Dispose()
     {
-        (logger as IDisposable)?.Dispose();
-        this.isDisposed = true;
+        lock( this.disposeLock )
+        {
+            (logger as IDisposable)?.Dispose();
+            this.isDisposed = true;
+        }
     }
 
     public void Log( Severity severity, string template, params object[] args ) => this.Log( severity, null, template, args );
